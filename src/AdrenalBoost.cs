@@ -2,9 +2,14 @@ using BepInEx;
 using BepInEx.Configuration;
 using HarmonyLib;
 using Jotunn.Extensions;
+using UnityEngine;
 
 namespace AdrenalBoost
 {
+    // ---------------------------------------------------------------------
+    // adrenalBoost: makes the adrenaline meter easier to charge, easier to
+    // hold, and easier to fill out.
+    // ---------------------------------------------------------------------
     [BepInPlugin(ModGuid, ModName, ModVersion)]
     [BepInDependency(Jotunn.Main.ModGuid)]
     public sealed class AdrenalBoost : BaseUnityPlugin
@@ -21,6 +26,8 @@ namespace AdrenalBoost
 
         private void Awake()
         {
+            // All three ranges have a lower bound above zero, so no multiplier can zero out a
+            // value or flip its sign.
             GainMultiplier = Config.BindConfig(
                 "Adrenaline",
                 "GainMultiplier",
@@ -53,10 +60,14 @@ namespace AdrenalBoost
 
         private void OnDestroy()
         {
+            // This is null-conditional because _harmony is unset if Awake never reached its
+            // creation.
             _harmony?.UnpatchSelf();
         }
     }
 
+    // Only positive adrenaline gains are boosted; negative changes are left
+    // untouched.
     [HarmonyPatch(typeof(Player), nameof(Player.AddAdrenaline))]
     internal static class AdrenalineGainPatch
     {
@@ -64,6 +75,7 @@ namespace AdrenalBoost
         {
             // Zero and negative changes pass through unscaled. The multiplier is at least 0.1, so
             // a gain stays positive.
+            // Zero and negative changes skip the multiplier so that drains are never amplified.
             if (v > 0f)
             {
                 v *= AdrenalBoost.GainMultiplier.Value;
@@ -73,16 +85,25 @@ namespace AdrenalBoost
         /// <summary>
         /// Harmony passes the argument as the prefix left it, so v here is already scaled. Only
         /// positive gains stretch the timer AddAdrenaline leaves, so draining never lengthens it.
+        /// The sign test here matches the one in Prefix, because every allowed gain multiplier is
+        /// at least 0.1. A positive v therefore stays positive after scaling, and only boosted
+        /// gains get the drain delay.
         /// </summary>
-        private static void Postfix(float v, ref float ___m_adrenalineDegenTimer)
+        private static void Postfix(float v,
+            ref float ___m_adrenalineDegenTimer)
         {
+            // Stretching the degen timer delays the point at which
+            // adrenaline starts draining after a gain.
             if (v > 0f)
             {
+                // This runs after the original method, so it scales whatever timer value that call
+                // left. With 2.0, a value of 3 becomes 6.
                 ___m_adrenalineDegenTimer *= AdrenalBoost.DrainDelayMultiplier.Value;
             }
         }
     }
 
+    // GetMaxAdrenaline is the amount of adrenaline needed to fill the meter.
     [HarmonyPatch(typeof(Player), nameof(Player.GetMaxAdrenaline))]
     internal static class AdrenalineThresholdPatch
     {
